@@ -1,0 +1,82 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+
+namespace catNap
+{
+    public static class GZipper
+    {
+
+        public static string decompress(string gzipFile)
+        {
+            string tmpFile = Path.GetTempFileName();
+            FileStream fs = new FileStream(tmpFile, FileMode.Open, FileAccess.Write);
+            StreamWriter sw = new StreamWriter(fs);
+
+            FileStream gzFile = new FileStream(gzipFile, FileMode.Open);
+            GZipStream gzStream = new GZipStream(gzFile, CompressionMode.Decompress);
+
+            int count = 0;
+            byte[] buffer = new byte[4096];
+            char[] chars;
+            do
+            {
+                count = gzStream.Read(buffer, 0, 4096);
+                chars = new char[count];
+                for (int i = 0; i < count; i++)
+                    chars[i] = (char)buffer[i];
+                sw.Write(chars, 0, count);
+            } while (count > 0);
+
+            gzStream.Close();
+            gzFile.Close();
+
+            sw.Close();
+            fs.Close();
+
+            return (tmpFile);
+        }
+
+        public static void compressFile(string inFilename, string outFilename = "")
+        {
+            if (String.IsNullOrEmpty(outFilename))
+                outFilename = inFilename + ".gz";
+
+            FileStream sourceFile = null;
+            StreamReader streamIn = null;
+            FileStream destFile = null;
+            GZipStream streamOut = null;
+
+            try
+            {
+                sourceFile = new FileStream(inFilename, FileMode.Open);
+                streamIn = new StreamReader(sourceFile);
+                destFile = new FileStream(outFilename, FileMode.Create, FileAccess.Write);
+                streamOut = new GZipStream(destFile, CompressionMode.Compress);
+
+                char[] buffer = new char[4096];
+
+                while (!streamIn.EndOfStream)
+                {
+                    int readCount = streamIn.Read(buffer, 0, 4096);
+                    byte[] bytes = new byte[readCount];
+                    for (int i = 0; i < readCount; i++)
+                        bytes[i] = (byte)buffer[i];
+                    streamOut.Write(bytes, 0, readCount);
+                }
+
+            }
+            catch (Exception e)
+            {
+                throw (e);
+            }
+            finally
+            {
+                if (null != streamOut) streamOut.Close();
+                if (null != destFile) destFile.Close();
+                if (null != streamIn) streamIn.Close();
+                if (null != sourceFile) sourceFile.Close();
+            }
+        }
+    }
+}
