@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.IO.Compression;
+using System.Text;
 
 namespace catNap
 {
@@ -19,13 +20,13 @@ namespace catNap
             int count = 0;
             byte[] buffer = new byte[4096];
             char[] chars;
+            Decoder decoder = Encoding.UTF8.GetDecoder();
             do
             {
                 count = gzStream.Read(buffer, 0, 4096);
-                chars = new char[count];
-                for (int i = 0; i < count; i++)
-                    chars[i] = (char)buffer[i];
-                sw.Write(chars, 0, count);
+                chars = new char[Encoding.UTF8.GetMaxCharCount(count)];
+                int charCount = decoder.GetChars(buffer, 0, count, chars, 0);
+                sw.Write(chars, 0, charCount);
             } while (count > 0);
 
             gzStream.Close();
@@ -55,14 +56,14 @@ namespace catNap
                 streamOut = new GZipStream(destFile, CompressionMode.Compress);
 
                 char[] buffer = new char[4096];
+                Encoder encoder = Encoding.UTF8.GetEncoder();
 
                 while (!streamIn.EndOfStream)
                 {
                     int readCount = streamIn.Read(buffer, 0, 4096);
-                    byte[] bytes = new byte[readCount];
-                    for (int i = 0; i < readCount; i++)
-                        bytes[i] = (byte)buffer[i];
-                    streamOut.Write(bytes, 0, readCount);
+                    byte[] bytes = new byte[Encoding.UTF8.GetMaxByteCount(readCount)];
+                    int byteCount = encoder.GetBytes(buffer, 0, readCount, bytes, 0, false);
+                    streamOut.Write(bytes, 0, byteCount);
                 }
 
             }

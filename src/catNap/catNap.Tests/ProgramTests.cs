@@ -18,15 +18,23 @@ namespace catNap {
 			Assert.Equal(0, Program.Main(new[] { "t:/data", "cat.txt", "VOL" }));
 			Assert.Equal(0, Program.Main(new[] { "t:/data", "cat.txt", "", "*.log" }));
 			Assert.Equal(new[] { "<VOL>", aFile, bFile, "<t:>", bFile }, File.ReadAllLines("cat.txt"));
+			var cataloger = new cataloger();
+			cataloger.catalog("t:/data", "VOL");
+			Assert.Throws<DirectoryNotFoundException>(() => cataloger.catalog("t:/none"));
+			new FileStream(cataloger.workingFile, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Close();
+			cataloger.catalog("t:/data", "V", "*.log");
+			cataloger.appendTo("cat.txt");
+			cataloger.deleteWorkingFile();
+			Assert.Equal(new[] { "<V>", bFile }, File.ReadAllLines("cat.txt")[5..]);
 		}
 
 		[Fact]
 		public void catalogsIntoGZipFile() {
-			File.WriteAllLines("cat", new[] { "<OLD>" });
+			File.WriteAllLines("cat", new[] { "<OLDő>" });
 			GZipper.compressFile("cat");
-			Assert.Equal(0, Program.Main(new[] { "t:/data", "cat.gz", "VOL" }));
-			Assert.Equal(new[] { "<OLD>", "<VOL>", aFile, bFile }, File.ReadAllLines(GZipper.decompress("cat.gz")));
-			Assert.Equal(new[] { "<OLD>" }, File.ReadAllLines(GZipper.decompress("cat.gz.bak")));
+			Assert.Equal(0, Program.Main(new[] { "t:/data", "cat.gz", "VÖL" }));
+			Assert.Equal(new[] { "<OLDő>", "<VÖL>", aFile, bFile }, File.ReadAllLines(GZipper.decompress("cat.gz")));
+			Assert.Equal(new[] { "<OLDő>" }, File.ReadAllLines(GZipper.decompress("cat.gz.bak")));
 		}
 
 		[Fact]

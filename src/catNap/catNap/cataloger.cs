@@ -51,18 +51,20 @@ namespace catNap {
 			volumeName = getVolumeName(rootPath, volumeName);
 			fileWriter.writer.WriteLine("<" + volumeName + ">");
 
-			var directory = new DirectoryInfo(rootPath);
-			var files = directory.GetFiles(mask, SearchOption.AllDirectories);
-
-			// spew out the name of the files, one per line
-			foreach (var file in files) {
-				fileWriter.writer.WriteLine(file.FullName);
-			}
-
 			try {
-				fileWriter.close();
-			} catch (Exception ex) {
-				throw ex;
+				var directory = new DirectoryInfo(rootPath);
+				var files = directory.GetFiles(mask, SearchOption.AllDirectories);
+
+				// spew out the name of the files, one per line
+				foreach (var file in files) {
+					fileWriter.writer.WriteLine(file.FullName);
+				}
+			} finally {
+				try {
+					fileWriter.close();
+				} catch (Exception ex) {
+					throw ex;
+				}
 			}
 		}
 
@@ -78,7 +80,7 @@ namespace catNap {
 		private fileWriter openOutputFile() {
 			var fileWriter = new fileWriter();
 			try {
-				fileWriter.stream = new FileStream(myOutputFile, FileMode.Open, FileAccess.Write);
+				fileWriter.stream = new FileStream(myOutputFile, FileMode.Create, FileAccess.Write);
 				fileWriter.writer = new StreamWriter(fileWriter.stream);
 			} catch (Exception ex) {
 				throw ex;
