@@ -48,10 +48,10 @@ namespace catNap {
 				throw ex;
 			}
 
-			volumeName = getVolumeName(rootPath, volumeName);
-			fileWriter.writer.WriteLine("<" + volumeName + ">");
-
 			try {
+				volumeName = getVolumeName(rootPath, volumeName);
+				fileWriter.writer.WriteLine("<" + volumeName + ">");
+
 				var directory = new DirectoryInfo(rootPath);
 				var files = directory.GetFiles(mask, SearchOption.AllDirectories);
 
