@@ -23,7 +23,7 @@ namespace catNap
             Decoder decoder = Encoding.UTF8.GetDecoder();
             do
             {
-                count = gzStream.Read(buffer, 0, 4096);
+                count = gzStream.Read(buffer, 0, buffer.Length);
                 chars = new char[Encoding.UTF8.GetMaxCharCount(count)];
                 int charCount = decoder.GetChars(buffer, 0, count, chars, 0);
                 sw.Write(chars, 0, charCount);
@@ -60,7 +60,7 @@ namespace catNap
 
                 while (!streamIn.EndOfStream)
                 {
-                    int readCount = streamIn.Read(buffer, 0, 4096);
+                    int readCount = streamIn.Read(buffer, 0, buffer.Length);
                     byte[] bytes = new byte[Encoding.UTF8.GetMaxByteCount(readCount)];
                     int byteCount = encoder.GetBytes(buffer, 0, readCount, bytes, 0, false);
                     streamOut.Write(bytes, 0, byteCount);
