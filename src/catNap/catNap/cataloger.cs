@@ -97,15 +97,15 @@ namespace catNap {
 				isGZip = true;
 			}
 
-			FileStream inFile = null;
+			FileStream catalogFile = null;
 			FileStream outFile = null;
 			StreamReader streamReader = null;
 			StreamWriter streamWriter = null;
 
 			try {
-				inFile = new FileStream(sourceFilename, FileMode.Append, FileAccess.Write);
+				catalogFile = new FileStream(sourceFilename, FileMode.Append, FileAccess.Write);
 				outFile = new FileStream(myOutputFile, FileMode.Open, FileAccess.Read);
-				streamWriter = new StreamWriter(inFile);
+				streamWriter = new StreamWriter(catalogFile);
 				streamReader = new StreamReader(outFile);
 				while (!streamReader.EndOfStream) {
 					streamWriter.WriteLine(streamReader.ReadLine());
@@ -117,7 +117,7 @@ namespace catNap {
 				if (streamWriter != null) streamWriter.Close();
 
 				if (outFile != null) outFile.Close();
-				if (inFile != null) inFile.Close();
+				if (catalogFile != null) catalogFile.Close();
 			}
 
 			if (isGZip) {
